@@ -57,7 +57,7 @@ public class RMLauncher : MonoBehaviour
         }
         else
         {
-            if (File.Exists(Launcher_Path + "/VelraRix/temp"))
+            if (Directory.Exists(Launcher_Path + "/VelraRix/temp/VelraRix-Test"))
             {
                 File.Delete(Launcher_Path + "/VelraRix/temp/Launcher.zip");
                 Directory.Delete(Launcher_Path + "/VelraRix/temp/VelraRix-Test", true);
@@ -188,9 +188,9 @@ public class RMLauncher : MonoBehaviour
                 yield return Url.SendWebRequest();
                 if (New_Download.result == UnityWebRequest.Result.Success)
                 {
-                    ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/RMLauncher/Launcher.zip", Launcher_Path + "/RMLauncher/RMLauncher");
-                    ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/RMLauncher/UnityDll.zip", Launcher_Path + "/VelraRix/RMLauncher");
-                    ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/RMLauncher/RMLauncher_Data/sharedassets0.assets.resS.zip", Launcher_Path + "/VelraRix/RMLauncher/RMLauncher_Data");
+                    ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/RMLauncher/Launcher.zip", Launcher_Path + "/VelraRix/RMLauncher");
+                    ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/RMLauncher/VelraRix-Test/UnityDll.zip", Launcher_Path + "/VelraRix/RMLauncher/VelraRix-Test");
+                    ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/RMLauncher/VelraRix-Test/RMLauncher_Data/sharedassets0.assets.resS.zip", Launcher_Path + "/VelraRix/RMLauncher/VelraRix-Test/RMLauncher_Data");
 
                     Kb.text = "Current Version";
 
@@ -198,7 +198,7 @@ public class RMLauncher : MonoBehaviour
                     _player.SavePlayer();
 
                     var P = new ProcessStartInfo();
-                    P.FileName = Launcher_Path + "/VelraRix/RMLauncher/RMLauncher.exe";
+                    P.FileName = Launcher_Path + "/VelraRix/RMLauncher/VelraRix-Test/RMLauncher.exe";
                     P.Arguments = "/c \"" + P.FileName + "\"";
                     P.Verb = "runas";
                     P.UseShellExecute = true;
