@@ -29,7 +29,7 @@ public class Player : MonoBehaviour
 
     public void LoadPlayer()
     {
-        PlayerData _data = SaveSystem.LoadPlayer();
+        PlayerData _data = SaveSystem.LoadPlayer(this);
         Version_Launcher = _data.Version_Launcher;
         New_Launcher = _data.New_Launcher;
     }

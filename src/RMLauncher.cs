@@ -90,6 +90,7 @@ public class RMLauncher : MonoBehaviour
             var _path_Launcher = Launcher_Path + "/VelraRix/RMLauncher/VelraRix-main/LauncherVersion.txt";
             ReadTextFile(_path_Launcher);
         }
+        Url.Dispose();
     }
 
     #region ReadTextFile Launcher
@@ -162,6 +163,7 @@ public class RMLauncher : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             Application.Quit();
         }
+        Url.Dispose();
     }
 
     IEnumerator DownloadVersion()
@@ -207,6 +209,7 @@ public class RMLauncher : MonoBehaviour
                     yield return new WaitForSeconds(0.1f);
                     Application.Quit();
                 }
+                Url.Dispose();
             }
         }
     }

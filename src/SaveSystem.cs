@@ -5,16 +5,16 @@ public class SaveSystem
 {
     public static void SavePlayer(Player player)
     {
-        string path = "C:/Users/Public/VelraRix/rzz/player.rzz";
+        string path = player.Target.GetComponent<RMLauncher>().Launcher_Path + "/VelraRix/rzz/player.rzz";
 
         PlayerData data = new PlayerData(player);
 
         File.WriteAllText(path, JsonUtility.ToJson(data));
     }
 
-    public static PlayerData LoadPlayer()
+    public static PlayerData LoadPlayer(Player player)
     {
-        string path = "C:/Users/Public/VelraRix/rzz/player.rzz";
+        string path = player.Target.GetComponent<RMLauncher>().Launcher_Path + "/VelraRix/rzz/player.rzz";
         if (File.Exists(path))
         {
             PlayerData data = JsonUtility.FromJson<PlayerData>(File.ReadAllText(path));

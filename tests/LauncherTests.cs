@@ -62,6 +62,10 @@ public class LauncherTests
         File.WriteAllText(Save, "{\"Version_Launcher\":\"0.9\",\"New_Launcher\":false}");
         Start(server);
         Assert.Contains("Launcher_Version: 0.9", output.ToString());
+        var launcher = Scene.Build(server);
+        launcher.Launcher_Path = Path.GetFullPath("Games");
+        Application.Run();
+        Assert.True(File.Exists("Games/VelraRix/rzz/player.rzz"));
     }
 
     [Theory]

@@ -31,6 +31,8 @@ public class UnityWebRequest
         this.url = url;
     }
 
+    public void Dispose() { }
+
     public Task SendWebRequest()
     {
         return Task.Run(() =>
