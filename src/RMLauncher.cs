@@ -179,9 +179,9 @@ public class RMLauncher : MonoBehaviour
             }
             else
             {
-                if (!File.Exists(Launcher_Path + "/VelraRix/RMlauncher"))
+                if (!File.Exists(Launcher_Path + "/VelraRix/RMLauncher"))
                 {
-                    Directory.CreateDirectory(Launcher_Path + "/VelraRix/RMlauncher");
+                    Directory.CreateDirectory(Launcher_Path + "/VelraRix/RMLauncher");
                 }
 
                 var Url = new UnityWebRequest(Download_new_Launcher, UnityWebRequest.kHttpVerbGET);
